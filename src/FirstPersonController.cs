@@ -208,8 +208,8 @@ public class FirstPersonController : MonoBehaviour
     public void Stop()
     {
         canWalk = false;
-        anim.SetBool("Idle", true);
-        anim.SetBool("Walk", false);
+        anim.SetBool("idle", true);
+        anim.SetBool("walk", false);
         // Disabling stops Update and FixedUpdate. OnEnable sets canWalk back to true when the
         // component is enabled again.
         enabled = false;

@@ -59,6 +59,7 @@ public class Init : MonoBehaviour
 
             // The callback sets updatedServer to 1 on a 200 from the server, otherwise 2. The loop
             // below waits for either.
+            RemoteSettings.Updated += HandleRemoteUpdate;
             RemoteSettings.Completed += RemoteSettingsUpdateCompleted;
 
             // At least 2 s pass even if the callback arrives sooner.
