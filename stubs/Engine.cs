@@ -239,7 +239,7 @@ public static class Engine
 
     public static void Play(float seconds)
     {
-        for (int i = (int)Math.Round(seconds * 60); i > 0 && !Quitting; i--) Frame();
+        for (int i = (int)Math.Round(seconds * 60); i > 0; i--) Frame();
     }
 
     public static void Frame()
