@@ -115,7 +115,7 @@ public sealed class Transform : Component, IEnumerable
     Transform up_;
     readonly List<Transform> children = new List<Transform>();
 
-    public Transform parent { get => up_; set => SetParent(value); }
+    public Transform parent => up_;
     public int childCount => children.Count;
     public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
     public Vector3 up => rotation * Vector3.up;
