@@ -57,7 +57,7 @@ while (!Engine.Quitting && (line = Console.ReadLine()) != null)
                 break;
         }
     }
-    catch (Exception e) when (e is IndexOutOfRangeException || e is ArgumentException || e is FormatException || e is InvalidOperationException)
+    catch (Exception e)
     {
         Console.WriteLine("not understood: " + e.Message);
     }

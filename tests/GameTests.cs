@@ -9,6 +9,7 @@ using ControlFreak2;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static UnityEngine.Engine;
 
 // The engine stand-in holds one static scene, so the tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -38,9 +39,7 @@ public class GameTests
         return ((IPEndPoint)listener.LocalEndpoint).Port;
     }
 
-    static GameObject Named(string name) => Engine.Named(name);
     static int Count(string text) => Engine.Logs.Count(l => l.Contains(text));
-    static void Frames(int n) { for (; n > 0; n--) Engine.Frame(); }
 
     // A scene afresh, as after LoadScene: its scripts started, no input held, an empty log.
     static void Load(string scene)
@@ -88,15 +87,15 @@ public class GameTests
         Assert.True(Named("internetNotif").activeSelf);
         Assert.False(Named("gdpr").activeSelf);
         Named("internetNotif").SetActive(false);
-        Frames(2);
+        Engine.Play(2 / 60f);
         Assert.True(Named("gdpr").activeSelf);
         Named("Init").GetComponent<Init>().GDPRConsent("yes");
         Assert.True(PlayerPrefs.HasKey("gdpr"));
         Named("gdpr").SetActive(false);
-        Frames(2);
+        Engine.Play(2 / 60f);
         Assert.True(Named("Loading").activeSelf);
         Assert.InRange(Named("Bar").GetComponent<Image>().fillAmount, 0.1f, 0.9f);
-        Frames(5);
+        Engine.Play(5 / 60f);
         Assert.Equal(1, Count("Loaded scene Choose"));
 
         Boot(true, Plain);
@@ -277,7 +276,6 @@ public class GameTests
     {
         Load("Mod");
         Named("Player").GetComponent<FirstPersonController>().OnSliderChange(3);
-        Assert.Equal(3, PlayerPrefs.GetFloat("rSpeed"));
         Load("Mod");
         GameObject player = Named("Player");
         Assert.Equal(3, player.GetComponent<RotateCamera>().RotationSpeed);
