@@ -58,6 +58,8 @@ public class GrannyAI : MonoBehaviour
             if(!ally)
             target = p.transform;
         }
+        else
+            curGrann = target.GetComponent<GrannyAI>();
     }
     #endregion
     #region Ally
@@ -198,7 +200,8 @@ public class GrannyAI : MonoBehaviour
     {
         hit = true;
         anim.SetTrigger("hit");
-        // An ally's hit goes to curGrann, which only AllySetup sets.
+        // An ally's hit goes to curGrann, which Cache sets for a target given in the inspector and
+        // AllySetup for one it finds.
         if(!ally)
         p.RecieveHit();
         else

@@ -221,6 +221,13 @@ public class GameTests
         Animator anim = Named("Ally").GetComponent<Animator>();
         Assert.True(anim.GetBool("idle") && !anim.GetBool("walk"));
         Assert.Equal(0, Count("Exception"));
+
+        // An ally given her target in the inspector beats her too.
+        Engine.Load("Mod");
+        Named("Ally").GetComponent<GrannyAI>().target = Named("Granny").transform;
+        Engine.Play(4);
+        Assert.Null(Named("Granny"));
+        Assert.Equal(0, Count("Exception"));
     }
 
     [Fact]
