@@ -55,6 +55,7 @@ public static class Scenes
         Obj("Stairs").tag = "StairHelper";
         ItemObj("Melon", null);
         ItemObj("doorPlank", null);
+        ItemObj("doorPlank1", null);
         Obj("FPS").AddComponent<Text>().gameObject.AddComponent<FPS>();
     }
 

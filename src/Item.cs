@@ -94,9 +94,8 @@ public class Item : MonoBehaviour
             return;
         }
         BoxCollider b1 = GetComponent<BoxCollider>();
-        // Only "doorPlank" gets its collider back here. "doorPlank1" and "doorPlank2" stay as they
-        // were.
-        b1.enabled = b1.enabled || name == "doorPlank";
+        // The door planks get back the collider they lost while held.
+        b1.enabled = b1.enabled || name == "doorPlank" || name == "doorPlank1" || name == "doorPlank2";
     }
 
     void OnCollisionEnter(Collision c)

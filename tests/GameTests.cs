@@ -352,6 +352,11 @@ public class GameTests
             Engine.Part(plank.gameObject, Named("Floor"));
         }
         Assert.Equal(1, Count("doorPlank plays"));
+
+        Item plank1 = Named("doorPlank1").GetComponent<Item>();
+        plank1.Setup();
+        plank1.DropReset(true);
+        Assert.True(plank1.GetComponent<BoxCollider>().enabled);
     }
 
     [Fact]
