@@ -17,6 +17,7 @@ public class GranManager : MonoBehaviour
     public GameObject intro, gamePlay, loseSet;
     public Text timerTxt;
     bool lost;
+    float lastTick;
     
 
     // Start is called before the first frame update
@@ -84,6 +85,7 @@ public class GranManager : MonoBehaviour
     void StartCoundownTimer ()
     {
         timerTxt.text = "Time : 3:00:000";
+        lastTick = Time.time;
         InvokeRepeating("UpdateTimer", 0.0f, 0.01667f);
     }
 
@@ -105,7 +107,10 @@ public class GranManager : MonoBehaviour
                         if (timerTxt.color != Color.red)
                             timerTxt.color = Color.red;
 
-                    time -= Time.deltaTime;
+                    // The ticks keep to 0.01667 s at no frame rate but 60, so the time since the last one
+                    // is taken off.
+                    time -= Time.time - lastTick;
+                    lastTick = Time.time;
                     // Example: 75.3 gives "01" and "15", shown as "01:15".
                     string minutes = Mathf.Floor(time / 60).ToString("00");
                     string seconds = (time % 60).ToString("00");

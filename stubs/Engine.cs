@@ -237,9 +237,12 @@ public static class Engine
         Collide(a, b, "OnCollisionExit");
     }
 
+    // Frames a second: Application.targetFrameRate, 60 where unset.
+    static int Rate => Application.targetFrameRate > 0 ? Application.targetFrameRate : 60;
+
     public static void Play(float seconds)
     {
-        for (int i = (int)Math.Round(seconds * 60); i > 0; i--) Frame();
+        for (int i = (int)Math.Round(seconds * Rate); i > 0; i--) Frame();
     }
 
     public static void Frame()
@@ -255,7 +258,7 @@ public static class Engine
                 b.started = true;
                 if (Call(b, "Start") is IEnumerator e) ((MonoBehaviour)b).StartCoroutine(e);
             }
-        double now = clock + Time.timeScale / 60.0;
+        double now = clock + Time.timeScale / (double)Rate;
         while (fixedClock + 0.02 <= now + 1e-9)
         {
             fixedClock += 0.02;
@@ -264,7 +267,7 @@ public static class Engine
             foreach ((GameObject a, GameObject b) in contacts.ToArray()) Collide(a, b, "OnCollisionStay");
         }
         clock = now;
-        (Time.time, Time.deltaTime) = ((float)clock, Time.timeScale / 60f);
+        (Time.time, Time.deltaTime) = ((float)clock, Time.timeScale / Rate);
         Each("Update");
         foreach (Routine r in routines.ToArray())
         {

@@ -164,6 +164,13 @@ public class GameTests
 
         Load("1");
         Assert.Equal(0, Count("Ads: interstitial"));
+
+        // At 120 frames a second the countdown keeps to game time too.
+        Application.targetFrameRate = 120;
+        Load("1");
+        Engine.Play(42.75f);
+        Application.targetFrameRate = 60;
+        Assert.Equal("02:04", Named("Timer").GetComponent<Text>().text);
     }
 
     [Fact]
