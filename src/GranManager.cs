@@ -113,7 +113,7 @@ public class GranManager : MonoBehaviour
                     lastTick = Time.time;
                     // Example: 75.3 gives "01" and "15", shown as "01:15".
                     string minutes = Mathf.Floor(time / 60).ToString("00");
-                    string seconds = (time % 60).ToString("00");
+                    string seconds = Mathf.Floor(time % 60).ToString("00");
                     timerTxt.text = minutes + ":" + seconds;
                 }
                 else

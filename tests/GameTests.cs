@@ -152,11 +152,11 @@ public class GameTests
         Assert.False(Named("Player").activeSelf || Named("G").activeSelf);
         Engine.Play(14);
         Assert.True(Named("Intro").activeSelf);
-        Engine.Play(4);
+        Engine.Play(4.25f);
         Assert.False(Named("Intro").activeSelf || Named("SkitBald").activeSelf);
         Assert.True(Named("GamePlay").activeSelf && Named("Player").activeSelf);
         Text timer = Named("Timer").GetComponent<Text>();
-        Assert.Equal("02:29", timer.text);
+        Assert.Equal("02:28", timer.text);
         Assert.Equal(Color.yellow, timer.color);
         Engine.Play(90);
         Assert.Equal(Color.red, timer.color);
