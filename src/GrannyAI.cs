@@ -226,7 +226,7 @@ public class GrannyAI : MonoBehaviour
         // dead stops Update for the rest of the frame, since Destroy only takes effect at the end
         // of it.
         dead = true;
-        Instantiate(deadGran, new Vector3(transform.position.x, transform.position.y, transform.position.z), transform.rotation);
+        Instantiate(deadGran, transform.position, transform.rotation);
         Destroy(gameObject);
     }
     #endregion

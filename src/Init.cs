@@ -123,14 +123,13 @@ public class Init : MonoBehaviour
         bar.transform.parent.gameObject.SetActive(true);
         bar.fillAmount = loadProgress;
         ResourceRequest r = Resources.LoadAsync("AUDCLIPS");
-        var async = r;
 
-        while (!async.isDone)
+        while (!r.isDone)
         {
             // loadProgress is a whole percent while fillAmount is 0–1: progress 0.45 gives 45 and
             // 0.45.
-            loadProgress = (int)(async.progress * 100);
-            bar.fillAmount = async.progress;
+            loadProgress = (int)(r.progress * 100);
+            bar.fillAmount = r.progress;
             bar.CrossFadeColor(Color.grey, 3, false, false);
 
             yield return null;
@@ -173,7 +172,7 @@ public class Init : MonoBehaviour
     public string GetHtmlFromUri(string resource)
     {
         string html = string.Empty;
-        HttpWebRequest req = (HttpWebRequest)WebRequest.Create(resource);
+        WebRequest req = WebRequest.Create(resource);
         try
         {
             using (HttpWebResponse resp = (HttpWebResponse)req.GetResponse())

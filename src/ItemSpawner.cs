@@ -60,10 +60,8 @@ public class ItemSpawner : MonoBehaviour
                 a = Random.Range(0, Spots.Count);
             }
 
-            GameObject fish = Objects[i].gameObject;
-
-            fish.transform.SetParent(Spots[a]);
-            fish.transform.localPosition = Vector3.zero;
+            Objects[i].SetParent(Spots[a]);
+            Objects[i].localPosition = Vector3.zero;
         }
     }
     void ModConfig ()
