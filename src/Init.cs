@@ -74,7 +74,7 @@ public class Init : MonoBehaviour
             {
                 if(Universal)
                 {
-                    StartCoroutine(L());
+                    StartCoroutine(LoadUniversal());
                 }
                 else 
                 {
@@ -89,7 +89,7 @@ public class Init : MonoBehaviour
         yield return null;
     }
 
-    IEnumerator L ()
+    IEnumerator LoadUniversal ()
     {
         if (FailedInternet.activeInHierarchy)
             FailedInternet.SetActive(false);

@@ -35,9 +35,9 @@ public class ItemSpawner : MonoBehaviour
     void Config()
     {
         int a = 0;
-        GameObject[] ots = GameObject.FindGameObjectsWithTag("Spot");
+        GameObject[] spotObjects = GameObject.FindGameObjectsWithTag("Spot");
 
-        foreach (GameObject ob in ots)
+        foreach (GameObject ob in spotObjects)
         {
             Spots.Add(ob.transform);
         }
@@ -126,10 +126,10 @@ public class ItemSpawner : MonoBehaviour
     /// <summary>
     /// Duplicates are refused, so DeleteCloneItem's Remove takes exactly the last entry.
     /// </summary>
-    public void AddClone (GameObject gg)
+    public void AddClone (GameObject clone)
     {
-        if(!clonez.Contains(gg))
-        clonez.Add(gg);
+        if(!clonez.Contains(clone))
+        clonez.Add(clone);
     }
 
     public void DeleteCloneItem ()
