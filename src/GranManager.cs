@@ -107,7 +107,7 @@ public class GranManager : MonoBehaviour
                         if (timerTxt.color != Color.red)
                             timerTxt.color = Color.red;
 
-                    // A tick needn't come every 0.01667 s, so the time since the last one is taken off.
+                    // Ticks can come late, so the time since the last one is taken off.
                     time -= Time.time - lastTick;
                     lastTick = Time.time;
                     // Example: 75.3 gives "01" and "15", shown as "01:15".

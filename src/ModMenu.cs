@@ -9,7 +9,7 @@ public class ModMenu : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // A destroyed granny equals null, so she leaves the list and an ally whose enemy died goes idle.
+        // A destroyed granny equals null and leaves the list; an ally whose enemy died goes idle.
         grannys.RemoveAll(g => g == null);
     }
 }
